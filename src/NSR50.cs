@@ -485,6 +485,7 @@ namespace NSR50
             Keybind.Add(this, BlinkerLeftKey);
             Keybind.Add(this, BlinkerRightKey);
             Keybind.Add(this, HornKey);
+            Keybind.Add(this, showGUI);
             screen = JONNEZ.transform.Find("MESH/frame/upper_cowl(Clone)/screen").gameObject;
             guiUse = PlayMakerGlobals.Instance.Variables.FindFsmBool("GUIuse");
             guiInteraction = PlayMakerGlobals.Instance.Variables.FindFsmString("GUIinteraction");
@@ -1115,6 +1116,10 @@ namespace NSR50
             isDistance();
             // Settings run after isDistance, so drag uses the speed just computed this frame.
             nsr50MODsetting();
+            if (showGUI.GetKeybindDown())
+            {
+                GuiShow();
+            }
         }
 
         void lever()

@@ -7,9 +7,9 @@ namespace NSR50
 {
     /// <summary>
     /// Builds the NSR50 by cloning the live "JONNEZ ES(Clone)" object, so that object must exist in
-    /// the scene before quaraNex runs.
+    /// the scene before nsr50_SA runs.
     /// </summary>
-    public class QUARANEX
+    public class NSR50_SA
     {
         public static GameObject nsr50;
         public static Vector3 newpos;
@@ -19,7 +19,7 @@ namespace NSR50
         static GameObject Kickstand_C;
         static GameObject Kickstand;
 
-        public static void quaraNex()
+        public static void nsr50_SA()
         {
             // Fixed spot and angle used by resetcar to put the bike back.
             newpos = new Vector3(-20.32845f, -0.3592157f, 2.248277f);
