@@ -55,7 +55,7 @@ namespace HutongGames.PlayMaker
     {
         public string Name;
 
-        public override string ToString() => Name + "=" + GetType().GetField("Value").GetValue(this);
+        public override string ToString() => (Name == null ? "" : Name + "=") + GetType().GetField("Value").GetValue(this);
     }
 
     public class FsmBool : NamedVariable

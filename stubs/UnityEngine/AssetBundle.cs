@@ -2,7 +2,8 @@
 // ships in the mod's assets folder. Each line names one asset:
 //   name.mat or name.tga             a material or a texture
 //   prefab[/child/...] : components  an object of a prefab and the components it carries, where
-//                                    Renderer*N has N material slots and Animation=a,b the clips a and b
+//                                    Renderer*N has N material slots, Animation=a,b the clips a and b,
+//                                    and a behaviour =disabled starts disabled
 // Prefabs are not in the scene until they are instantiated.
 using System.Collections.Generic;
 using System.IO;
@@ -42,6 +43,10 @@ namespace UnityEngine
                     if (component is Animation animation)
                     {
                         animation.clips = type[1].Split(',');
+                    }
+                    else if (component is Behaviour behaviour && type.Length > 1)
+                    {
+                        behaviour.enabled = type[1] != "disabled";
                     }
                 }
             }
