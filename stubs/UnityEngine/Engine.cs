@@ -186,12 +186,12 @@ namespace UnityEngine
 
         public static Camera main => Engine.roots.SelectMany(root => root.GetComponentsInChildren<Camera>()).FirstOrDefault(camera => camera.enabled && camera.gameObject.tag == "MainCamera");
 
-        public Ray ScreenPointToRay(Vector3 position) => new Ray { origin = transform.position, target = target };
+        public Ray ScreenPointToRay(Vector3 position) => new Ray { target = target };
     }
 
+    // Aimed at what the camera looks at.
     public struct Ray
     {
-        public Vector3 origin;
         internal GameObject target;
     }
 

@@ -160,7 +160,7 @@ namespace UnityEngine
         Transform parentTransform;
         internal List<Transform> children = new List<Transform>();
 
-        public Quaternion localRotation => Quaternion.Euler(localEulerAngles.x, localEulerAngles.y, localEulerAngles.z);
+        Quaternion localRotation => Quaternion.Euler(localEulerAngles.x, localEulerAngles.y, localEulerAngles.z);
 
         public Transform parent
         {
