@@ -1268,6 +1268,14 @@ namespace NSR50
         {
             if (Camera.main != null)
             {
+                // The prompt is cleared each frame and set again below while the ray is on a
+                // control, so it does not stay when the ray leaves the bike or an item is picked up.
+                if (mouseOver)
+                {
+                    mouseOver = false;
+                    guiUse.Value = false;
+                    guiInteraction.Value = "";
+                }
                 // Interaction is skipped while the player holds an item, which is tracked as any
                 // child under the ItemPivot.
                 if (!HasChild())
