@@ -89,7 +89,7 @@ namespace NSR50
         Renderer chain_M;
         Axles[] JonnezAxels;
         Collider fuelcap_C;
-        float b;
+        float chainSpin;
         GameObject brake_lever, clutch_lever, brake_pedal;
         Animation pedal_down, pedal_kick;
         bool crankOpen;
@@ -105,7 +105,7 @@ namespace NSR50
         AudioSource soundBrakes;
         Wheel wheel_FR, wheel_FL, wheel_RR, wheel_RL;
         PlayMakerFSM DriveTriggerPlayMaker;
-        GameObject hasItem;
+        GameObject itemPivot;
         Collider fueltap_c, kickstand_c;
         GameObject CoG;
 
@@ -137,14 +137,14 @@ namespace NSR50
                 NSR50_SA.nsr50.transform.Find("FuelTank").GetComponent<PlayMakerFSM>().FsmVariables.GetFsmInt("TapPos").Value = data.save[0].fueltap;
                 NSR50_SA.nsr50.transform.Find("LOD/Dashboard/FuelTap").GetComponent<PlayMakerFSM>().FsmVariables.GetFsmInt("FuelTapState").Value = data.save[0].fueltap;
                 var tap = NSR50_SA.nsr50.transform.Find("LOD/Dashboard/FuelTapPivot/mesh").gameObject;
-                int num = data.save[0].fueltap;
+                int tapState = data.save[0].fueltap;
                 // The tap state sets the handle angle: 0 gives 270°, 1 gives 180°, any other value
                 // gives 90°.
-                if (num == 0)
+                if (tapState == 0)
                 {
                     tap.transform.localEulerAngles = new Vector3(0, 270, 0);
                 }
-                else if (num == 1)
+                else if (tapState == 1)
                 {
                     tap.transform.localEulerAngles = new Vector3(0, 180, 0);
                 }
@@ -550,12 +550,12 @@ namespace NSR50
             // The mirror material swap is read only here, so a change needs a save reload.
             if ((bool)DiscoloredMirrorFix.GetValue())
             {
-                var m = mirror_R_M.materials;
-                m[1] = MirrorTest_R;
-                mirror_R_M.materials = m;
-                var l = mirror_L_M.materials;
-                l[1] = MirrorTest_L;
-                mirror_L_M.materials = l;
+                var materialsR = mirror_R_M.materials;
+                materialsR[1] = MirrorTest_R;
+                mirror_R_M.materials = materialsR;
+                var materialsL = mirror_L_M.materials;
+                materialsL[1] = MirrorTest_L;
+                mirror_L_M.materials = materialsL;
             }
             // BeeDeath is likewise applied only at load.
             foreach (PlayMakerFSM pmf in DriveTriggerPlayMaker.GetComponents<PlayMakerFSM>())
@@ -597,7 +597,7 @@ namespace NSR50
             JONNEZ.transform.Find("Wheels/Moped_wheelFR").transform.localPosition = new Vector3(0.02f, 0.0f, 0.4698f+0.0417995f);
 
             // This item pivot is what HasChild() checks for a held item.
-            hasItem = GameObject.Find("PLAYER/Pivot/AnimPivot/Camera/FPSCamera/1Hand_Assemble/ItemPivot");
+            itemPivot = GameObject.Find("PLAYER/Pivot/AnimPivot/Camera/FPSCamera/1Hand_Assemble/ItemPivot");
         }
         
 
@@ -660,7 +660,7 @@ namespace NSR50
         {
             // The debug window writes the same tipping threshold as MotorcycleBehavior. The labels
             // below show it while the window is open.
-            FsmFloat cp = (Enumerable.First(
+            FsmFloat tipThreshold = (Enumerable.First(
                         Enumerable.First(
                         JONNEZ.transform.Find("LOD/Simulation/Tipping").GetComponents<PlayMakerFSM>(),
                         (PlayMakerFSM f) => f.FsmName == "Tipping2").FsmStates,
@@ -671,7 +671,7 @@ namespace NSR50
             GUI.Label(new Rect(10, 30, 30, 20), "Speed: ");
             GUI.Label(new Rect(10, 30, 100, 20), Mathf.Floor(speed).ToString(), style1);
 
-            GUI.Label(new Rect(10, 50, 100, 20), cp.Value.ToString("f6"), style1);
+            GUI.Label(new Rect(10, 50, 100, 20), tipThreshold.Value.ToString("f6"), style1);
 
 
             GUI.DragWindow();
@@ -686,15 +686,15 @@ namespace NSR50
         bool isDirtyOn = true;
         void nsr50MODsetting()
         {
-            bool u = (bool)Upper_Cowl.GetValue();
-            bool l = (bool)Lower_Cowl.GetValue();
-            bool m = (bool)Mirror_R.GetValue();
-            bool s = (bool)Mirror_L.GetValue();
-            bool d = (bool)Dirty.GetValue();
-            bool es = (bool)EngineStall.GetValue();
-            bool eh = (bool)EasyHandling.GetValue();
+            bool upperCowlOn = (bool)Upper_Cowl.GetValue();
+            bool lowerCowlOn = (bool)Lower_Cowl.GetValue();
+            bool mirrorROn = (bool)Mirror_R.GetValue();
+            bool mirrorLOn = (bool)Mirror_L.GetValue();
+            bool dirtyOn = (bool)Dirty.GetValue();
+            bool engineStallOn = (bool)EngineStall.GetValue();
+            bool easyHandlingOn = (bool)EasyHandling.GetValue();
 
-            upper_cowl.gameObject.SetActive(u);
+            upper_cowl.gameObject.SetActive(upperCowlOn);
             // With the maintenance stand mod present, any child under its front stand pivot forces
             // the lower cowl hidden. The setting is also written false so it matches.
             if (ModLoader.IsModPresent("g_maintenance_stand"))
@@ -706,21 +706,21 @@ namespace NSR50
                 }
                 else
                 {
-                    lower_cowl.gameObject.SetActive(l);
+                    lower_cowl.gameObject.SetActive(lowerCowlOn);
                 }
             }
             else
             {
-                lower_cowl.gameObject.SetActive(l);
+                lower_cowl.gameObject.SetActive(lowerCowlOn);
             }
-            mirror_R.gameObject.SetActive(m);
-            mirror_L.gameObject.SetActive(s);
+            mirror_R.gameObject.SetActive(mirrorROn);
+            mirror_L.gameObject.SetActive(mirrorLOn);
             // The dirt materials are rewritten only when the setting changes. Both loops touch
             // every renderer, so doing it per frame would be costly. isDirtyOn starts true, so the
             // first pass applies DirtOff only if the option is off.
-            if (d != isDirtyOn)
+            if (dirtyOn != isDirtyOn)
             {
-                if (d)
+                if (dirtyOn)
                 {
                     DirtOn(); isDirtyOn = true;
                 }
@@ -729,7 +729,7 @@ namespace NSR50
                     DirtOff(); isDirtyOn = false;
                 }
             }
-            if (!es)
+            if (!engineStallOn)
             {
                 DisableEngineStall();
             }
@@ -737,7 +737,7 @@ namespace NSR50
             {
                 JonnezDrivetrain.canStall = true;
             }
-            if (eh)
+            if (easyHandlingOn)
             {
                 // Angular drag grows 0.1 per m/s of speed: (km/h / 3.6) × 0.1. At 72 km/h that is
                 // 20 m/s, so drag is 6 + 2 = 8. Easy Handling spans 6 to 9.
@@ -850,9 +850,9 @@ namespace NSR50
 
             // materials (not sharedMaterials) is used, so these edits apply to this bike's
             // renderer instances only.
-            foreach (Renderer R in JONNEZ.GetComponentsInChildren<Transform>().SelectMany((Transform x) => x.transform.gameObject.GetComponents<Renderer>()))
+            foreach (Renderer renderer in JONNEZ.GetComponentsInChildren<Transform>().SelectMany((Transform x) => x.transform.gameObject.GetComponents<Renderer>()))
             {
-                foreach (Material material in R.materials)
+                foreach (Material material in renderer.materials)
                 {
                     material.SetFloat("_BumpScale", 0.2f);
                     material.SetFloat("_Strength2", 1f);
@@ -867,9 +867,9 @@ namespace NSR50
             mirror_L.GetComponent<MeshRenderer>().materials[1].SetTexture("_BlendTex", mirror0Texture);
             screen.GetComponent<MeshRenderer>().materials[0].SetTexture("_MainTex", screen0Texture);
 
-            foreach (Renderer R in JONNEZ.GetComponentsInChildren<Transform>().SelectMany((Transform x) => x.transform.gameObject.GetComponents<Renderer>()))
+            foreach (Renderer renderer in JONNEZ.GetComponentsInChildren<Transform>().SelectMany((Transform x) => x.transform.gameObject.GetComponents<Renderer>()))
             {
-                foreach (Material material in R.materials)
+                foreach (Material material in renderer.materials)
                 {
                     material.SetFloat("_BumpScale", 0.1f);
                     material.SetFloat("_Strength2", 0.5f);
@@ -1079,16 +1079,16 @@ namespace NSR50
         void chainTex_A()
         {
             var velo = JONNEZ.transform.Find("Wheels/Moped_wheelRR").GetComponent<Wheel>().angularVelocity;
-            b = velo + b;
-            // The wheel's angular velocity is summed every frame into b. Mathf.Repeat wraps b ×
-            // 0.01 into [0, 1), so the offset stays small while b keeps growing; b = 250 gives
-            // 0.5.
-            Vector2 vector = new Vector2(Mathf.Repeat(b * 0.01f, 1f), 0.0f);
+            chainSpin = velo + chainSpin;
+            // The wheel's angular velocity is summed every frame into chainSpin. Mathf.Repeat wraps
+            // chainSpin × 0.01 into [0, 1), so the offset stays small while chainSpin keeps
+            // growing; chainSpin = 250 gives 0.5.
+            Vector2 offset = new Vector2(Mathf.Repeat(chainSpin * 0.01f, 1f), 0.0f);
             // The same offset goes to the albedo, metallic and detail-normal slots so the three
             // maps scroll in step.
-            chain_M.material.SetTextureOffset("_MainTex", vector);
-            chain_M.material.SetTextureOffset("_MetallicGlossMap", vector);
-            chain_M.material.SetTextureOffset("_DetailNormalMap", vector);
+            chain_M.material.SetTextureOffset("_MainTex", offset);
+            chain_M.material.SetTextureOffset("_MetallicGlossMap", offset);
+            chain_M.material.SetTextureOffset("_DetailNormalMap", offset);
         }
 
         public override void Update()
@@ -1262,7 +1262,7 @@ namespace NSR50
 
         bool HasChild()
         {
-            return 0 < hasItem.transform.childCount;
+            return 0 < itemPivot.transform.childCount;
         }
         void Raycast()
         {
@@ -1453,18 +1453,18 @@ namespace NSR50
             // local X axis. The sign is negative, so a positive impulse pitches the body the other
             // way.
             rigidbody.AddRelativeTorque(new Vector3(-FR * 100, 0, 0));
-            float num = rigidbody.velocity.magnitude;
-            num *= 0.2f;
+            float steerAngle = rigidbody.velocity.magnitude;
+            steerAngle *= 0.2f;
             // Steering lock shrinks as speed rises: 30 / (speed in m/s × 0.2). At 10 m/s this
             // gives 30 / 2 = 15°, and at 3 m/s it gives 50, clamped to 45. At standstill the float
             // division gives +Infinity, which the clamp also turns into 45.
-            num = 30f / num;
-            num = Mathf.Clamp(num, 0f, 45f);
-            wheel_FR.maxSteeringAngle = num;
-            wheel_FL.maxSteeringAngle = num;
+            steerAngle = 30f / steerAngle;
+            steerAngle = Mathf.Clamp(steerAngle, 0f, 45f);
+            wheel_FR.maxSteeringAngle = steerAngle;
+            wheel_FL.maxSteeringAngle = steerAngle;
             // The visible handlebar turns two thirds of the wheel lock (0.6667), so 15° at the
             // wheels shows about 10° at the bars.
-            JONNEZ.transform.Find("LOD/Suspension/Steering/SteeringPivot").GetComponent<SteeringWheel>().maxSteeringAngle = num * 0.6667f;
+            JONNEZ.transform.Find("LOD/Suspension/Steering/SteeringPivot").GetComponent<SteeringWheel>().maxSteeringAngle = steerAngle * 0.6667f;
 
             // The tipping threshold in the Tipping2 FSM, "State 1", action 2, is rewritten every
             // frame as 8 + speed/20, with speed in km/h. At 100 km/h it is 13, so faster riding

@@ -29,7 +29,7 @@ namespace NSR50
 
         public bool isBlinkerRightRunning = false;
         public bool isBlinkerLeftRunning = false;
-        private bool trigger1 = true;
+        private bool canRefreshVelo = true;
 
         Drivetrain JonnezDrivetrain;
         private int CurrentGear;
@@ -241,9 +241,9 @@ namespace NSR50
         /// </summary>
         public Vector3 VeloTest()
         {
-            if (trigger1)
+            if (canRefreshVelo)
             {
-                trigger1 = false;
+                canRefreshVelo = false;
                 StartCoroutine("veloTest");
             }
             return locVelo;
@@ -254,7 +254,7 @@ namespace NSR50
             yield return new WaitForSeconds(0.1f);
             // Velocity in the bike's own axes, so z is forward speed and x is sideways.
             locVelo = NSR50.JONNEZ.transform.InverseTransformDirection(rigidbody.velocity);
-            trigger1 = true;
+            canRefreshVelo = true;
         }
     }
 }
