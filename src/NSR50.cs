@@ -660,11 +660,9 @@ namespace NSR50
         {
             // The debug window writes the same tipping threshold as MotorcycleBehavior. The labels
             // below show it while the window is open.
-            FsmFloat tipThreshold = (Enumerable.First(
-                        Enumerable.First(
-                        JONNEZ.transform.Find("LOD/Simulation/Tipping").GetComponents<PlayMakerFSM>(),
-                        (PlayMakerFSM f) => f.FsmName == "Tipping2").FsmStates,
-                        (FsmState state) => state.Name == "State 1").Actions[2] as HutongGames.PlayMaker.Actions.FloatCompare).float2 = 8f + speed / 20f;
+            FsmFloat tipThreshold = (JONNEZ.transform.Find("LOD/Simulation/Tipping").GetComponents<PlayMakerFSM>()
+                .First(f => f.FsmName == "Tipping2").FsmStates
+                .First(state => state.Name == "State 1").Actions[2] as HutongGames.PlayMaker.Actions.FloatCompare).float2 = 8f + speed / 20f;
 
             GUI.Label(new Rect(10, 10, 30, 20), "X: ");
             GUI.Label(new Rect(10, 10, 100, 20), nsr50_A.VeloTest().x.ToString("f6"), style1);
@@ -1415,8 +1413,8 @@ namespace NSR50
         /// <summary>
         /// The reset button moves the bike to the default spawn pose.
         /// </summary>
-        MSCLoader.Settings ResetButton = new MSCLoader.Settings("Button", "Reset Vehicle", new System.Action(NSR50_SA.resetcar));
-        public Keybind showGUI = new Keybind("showGUI", "show GUI", UnityEngine.KeyCode.Alpha0);
+        Settings ResetButton = new Settings("Button", "Reset Vehicle", NSR50_SA.resetcar);
+        public Keybind showGUI = new Keybind("showGUI", "show GUI", KeyCode.Alpha0);
 
         void getOnBike()
         {
@@ -1470,19 +1468,15 @@ namespace NSR50
             // frame as 8 + speed/20, with speed in km/h. At 100 km/h it is 13, so faster riding
             // tolerates more lean before tipping. This depends on that state's action order:
             // action 2 must be a FloatCompare.
-            FsmFloat cp = (Enumerable.First(
-                        Enumerable.First(
-                        JONNEZ.transform.Find("LOD/Simulation/Tipping").GetComponents<PlayMakerFSM>(),
-                        (PlayMakerFSM f) => f.FsmName == "Tipping2").FsmStates,
-                        (FsmState state) => state.Name == "State 1").Actions[2] as HutongGames.PlayMaker.Actions.FloatCompare).float2 = 8f + speed / 20f;
+            (JONNEZ.transform.Find("LOD/Simulation/Tipping").GetComponents<PlayMakerFSM>()
+                .First(f => f.FsmName == "Tipping2").FsmStates
+                .First(state => state.Name == "State 1").Actions[2] as HutongGames.PlayMaker.Actions.FloatCompare).float2 = 8f + speed / 20f;
 
             // Action 3 gets the mirrored negative bound, -(8 + speed/20), so both lean directions
             // use the same limit.
-            FsmFloat cp2 = (Enumerable.First(
-            Enumerable.First(
-            JONNEZ.transform.Find("LOD/Simulation/Tipping").GetComponents<PlayMakerFSM>(),
-            (PlayMakerFSM f) => f.FsmName == "Tipping2").FsmStates,
-            (FsmState state) => state.Name == "State 1").Actions[3] as HutongGames.PlayMaker.Actions.FloatCompare).float2 = -(8f + speed / 20f);
+            (JONNEZ.transform.Find("LOD/Simulation/Tipping").GetComponents<PlayMakerFSM>()
+                .First(f => f.FsmName == "Tipping2").FsmStates
+                .First(state => state.Name == "State 1").Actions[3] as HutongGames.PlayMaker.Actions.FloatCompare).float2 = -(8f + speed / 20f);
         }
     }
 }

@@ -224,7 +224,7 @@ namespace NSR50
                 if (CurrentGear == 1)
                 {
                     // Clamp(1, 0, 1) is always 1, the full lamp strength.
-                    lamp.materials[4].SetFloat("_Strength5", (float)Mathf.Clamp(1, 0, 1));
+                    lamp.materials[4].SetFloat("_Strength5", Mathf.Clamp(1, 0, 1));
                 }
             }
             else
