@@ -7,7 +7,7 @@ using Xunit;
 
 namespace NSR50.Tests
 {
-    // The rules and branches that the jobs rest on.
+    // The rules and branches that those features rest on.
     public class RuleTests : BikeTest
     {
         class OtherMod : Mod

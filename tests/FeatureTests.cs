@@ -8,8 +8,8 @@ using Xunit;
 
 namespace NSR50.Tests
 {
-    // One test a job of the mod, each through the loaded mod as a player drives it.
-    public class JobTests : BikeTest
+    // One test for each thing the mod does, each through the loaded mod as a player drives it.
+    public class FeatureTests : BikeTest
     {
         [Fact]
         public void Load_builds_the_bike_from_the_moped()
